@@ -115,7 +115,7 @@ namespace BdDebugRenderer {
 		/// </summary>
 		private void btnUpload_Click(object sender,EventArgs e) {
 			string bcs = "https://samplestore.example/dcudevelopment";
-			string cs="DefaultEndpointsProtocol=https;AccountName=samplestore;AccountKey=<storage-account-key>;EndpointSuffix=core.windows.net";
+			string cs=System.Configuration.ConfigurationManager.AppSettings["BlobStorageConnectionString"];
 
 			Azure.Storage.Blobs.BlobServiceClient bsc = new Azure.Storage.Blobs.BlobServiceClient(cs);
 			var containerclient = bsc.GetBlobContainerClient("dcudevelopment");

@@ -73,10 +73,9 @@ namespace BdDebugRenderer {
 				int xpos = 0;
 				// Rows run from the highest Y down, so the top row of the image is the highest map
 				// row.
-				for (int height = result.Height + result.LowestYValue;height > result.LowestYValue;height--) {
+				for (int height = result.Height + result.LowestYValue - 1;height >= result.LowestYValue;height--) {
 					for (int width = 0;width < result.Width;width++) {
-						// The X offset is built from LowestYValue, not from a lowest X value.
-						int actualXPos = width + result.LowestYValue;
+						int actualXPos = width + result.LowestXValue;
 						int actualYPos = height;
 
 						var tileResult = result.GetResultAtPosition(new Point(actualXPos,actualYPos));
@@ -158,9 +157,8 @@ namespace BdDebugRenderer {
 						default:
 							throw new NotImplementedException();
 					}
-                    // Tiles are drawn with X as the column and Y as the row without flipping,
-                    // while bots below are drawn with Y flipped.
-                    DrawPixelWithSizeMultiplier(j,SIZEMULTIPLIER,i,img,c);
+                    // Y is flipped as for the bots below, so map row Height is drawn at the top.
+                    DrawPixelWithSizeMultiplier(mp.Height - j+1,SIZEMULTIPLIER,i,img,c);
 				}
 			}
 			// Now draw the bots sitting in the map
