@@ -230,6 +230,8 @@ namespace Plisky.Boondoggle2 {
 
 		public int Turn { get; private set; }
 
+		private IEnumerable<MappedBot> ActiveBots => activeWorld.Bots.Where(x => x.Active);
+
 		public void EachBot(Action<MappedBot> action) {
 			activeWorld.Bots.ForEach(action);
 		}
@@ -248,25 +250,25 @@ namespace Plisky.Boondoggle2 {
 		public void RunBattle() {
 			string endReason = "Turn limit reached";
 			while (Turn < TurnLimit) {
-				if (!activeWorld.Bots.Exists(x => x.Active)) {
+				if (!ActiveBots.Any()) {
 					endReason = "No bot has life or power left";
 					break;
 				}
 				Turn++;
 				OnNewTurn();
 				hub.Launch(new Message_Game { MessageKind = MainMessageKind.GameMessage,SubKind = KnownSubkinds.GameStructureInfoRequest,RequestContext = new GameStructureNotificationContext() });
-				foreach (var mb in activeWorld.Bots.Where(x => x.Active)) {
+				foreach (var mb in ActiveBots) {
 					mb.Bot.TakeTurn();
 				}
 				for (int tick = 0;tick < TicksPerTurn;tick++) {
-					foreach (var mb in activeWorld.Bots.Where(x => x.Active)) {
+					foreach (var mb in ActiveBots) {
 						for (int step = mb.Speed * tick / TicksPerTurn;step < mb.Speed * (tick + 1) / TicksPerTurn;step++) {
 							Move(mb);
 						}
 					}
 					OnNewTick();
 				}
-				foreach (var mb in activeWorld.Bots.Where(x => x.Active)) {
+				foreach (var mb in ActiveBots) {
 					mb.PowerRemaining -= mb.PowerPack.DrainLevels[mb.Speed == 0 ? 0 : mb.Speed * 2 <= mb.PowerPack.MaxSpeed ? 1 : 2];
 					LaunchUi(KnownSubkinds.BotStatusUpdate,StatusOf(mb));
 				}
@@ -325,14 +327,15 @@ namespace Plisky.Boondoggle2 {
 			if (mb == null || ended) {
 				return;
 			}
-			int acceleration = mb.PowerPack.Acceleration;
 			switch (r.Action) {
 				case BotAction.ChangeHeading:
-					mb.Heading = ((mb.Heading + r.Amount) % 360 + 360) % 360;
-					LaunchUi(KnownSubkinds.NavigationChange,new NavigationInfoContext { Heading = mb.Heading,Speed = mb.Speed });
-					break;
 				case BotAction.ChangeSpeed:
-					mb.Speed = Math.Max(0,Math.Min(mb.PowerPack.MaxSpeed,mb.Speed + Math.Max(-acceleration,Math.Min(acceleration,(int)r.Amount))));
+					int acceleration = mb.PowerPack.Acceleration;
+					if (r.Action == BotAction.ChangeHeading) {
+						mb.Heading = ((mb.Heading + r.Amount) % 360 + 360) % 360;
+					} else {
+						mb.Speed = Math.Max(0,Math.Min(mb.PowerPack.MaxSpeed,mb.Speed + Math.Max(-acceleration,Math.Min(acceleration,(int)r.Amount))));
+					}
 					LaunchUi(KnownSubkinds.NavigationChange,new NavigationInfoContext { Heading = mb.Heading,Speed = mb.Speed });
 					break;
 				case BotAction.GetHeading:
