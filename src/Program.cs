@@ -117,18 +117,22 @@ namespace BdDebugRenderer {
 			string bcs = "https://samplestore.example/dcudevelopment";
 			string cs=System.Configuration.ConfigurationManager.AppSettings["BlobStorageConnectionString"];
 
-			Azure.Storage.Blobs.BlobServiceClient bsc = new Azure.Storage.Blobs.BlobServiceClient(cs);
-			var containerclient = bsc.GetBlobContainerClient("dcudevelopment");
-			var fs = System.IO.File.OpenRead(this.FilenameToUpload);
-
-			// Name and version come straight from free text, so an empty field still produces a
-			// name such as "_1.0.csdcu".
-			string targetName = txtName.Text + "_" + txtVersion.Text + "." + txtType.Text;
-			var result = containerclient.UploadBlob(targetName, fs);
-			// The button is disabled only after UploadBlob returns; if the upload throws, the
-			// button stays enabled.
-			this.btnUpload.Enabled = false;
-			this.lblStatus.Text = "Upload complete, DCU heading for the GAUNTLET!";
+			try {
+				Azure.Storage.Blobs.BlobServiceClient bsc = new Azure.Storage.Blobs.BlobServiceClient(cs);
+				var containerclient = bsc.GetBlobContainerClient("dcudevelopment");
+				using (var fs = System.IO.File.OpenRead(this.FilenameToUpload)) {
+					// Name and version come straight from free text, so an empty field still produces a
+					// name such as "_1.0.csdcu".
+					string targetName = txtName.Text + "_" + txtVersion.Text + "." + txtType.Text;
+					var result = containerclient.UploadBlob(targetName, fs);
+				}
+				// The button is disabled only after UploadBlob returns; if the upload throws, the
+				// button stays enabled and the status shows why.
+				this.btnUpload.Enabled = false;
+				this.lblStatus.Text = "Upload complete, DCU heading for the GAUNTLET!";
+			} catch (Exception ex) {
+				this.lblStatus.Text = "Upload failed: " + ex.Message.Split('\n')[0];
+			}
 
 		}
 
