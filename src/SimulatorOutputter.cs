@@ -22,12 +22,12 @@ namespace BdDebugRenderer {
 			log.Add("   " + text);
 		}
 
-		public void SetFormHooms(Hub outputHub ) {
+		public void SetFormHooks(Hub outputHub ) {
 			outputH = outputHub;
 		}
 
 		public void SendLogToForm () {
-			// Throws a null reference if SetFormHooms has not been called first, and
+			// Throws a null reference if SetFormHooks has not been called first, and
 			// ActualInitialise calls this straight away.
 			outputH.Launch( new LogUpdate {
 				SystemLogMessages = log.ToArray()			

@@ -49,7 +49,7 @@ namespace BdDebugRenderer {
 				Program.display.LocationX = mu.XLoc;
 				Program.display.LocationY = mu.YLoc;
 			});
-			Program.outey.SetFormHooms(formHub);
+			Program.outey.SetFormHooks(formHub);
 			Program.outey.Initialise();
 		}
 
