@@ -26,7 +26,7 @@ namespace BdDebugRenderer {
 			return 0;
 		}
 
-		protected override int ActualGetCurrentSpeed(DroneControlUnitBase publicId) {
+		protected override int ActualGetCurrentSpeed(DroneControlUnitBase targetBot) {
 			this.b.Info.Flow();
 			return 0;
 		}

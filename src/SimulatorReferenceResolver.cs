@@ -5,7 +5,7 @@ namespace BdDebugRenderer {
 		/// <summary>
 		/// The reference is ignored; every request returns the same bot held by Program.
 		/// </summary>
-		public DroneControlUnitBase GetBot(string referemce) {
+		public DroneControlUnitBase GetBot(string reference) {
 			return Program.dynamicBot;
 		}
 	}
