@@ -63,22 +63,20 @@ namespace BdDebugRenderer {
 
 			// Scans with no width or height are logged and dropped, because a zero-sized Bitmap
 			// would throw.
-			if ((result.Width <= 0) || (!(result.Height > 0))) {
+			if ((result.Width <= 0) || (result.Height <= 0)) {
 				this.b.Warning.Log("Invalid Scan Resuylt");
 				return;
 			}
 			try {
 				Bitmap img = new Bitmap(result.Width*sizemult,result.Height*sizemult);
-				int x = 0;
-				int xpos = 0;
+				int row = 0;
 				// Rows run from the highest Y down, so the top row of the image is the highest map
 				// row.
-				for (int height = result.Height + result.LowestYValue - 1;height >= result.LowestYValue;height--) {
-					for (int width = 0;width < result.Width;width++) {
-						int actualXPos = width + result.LowestXValue;
-						int actualYPos = height;
+				for (int y = result.Height + result.LowestYValue - 1;y >= result.LowestYValue;y--) {
+					for (int column = 0;column < result.Width;column++) {
+						int actualXPos = column + result.LowestXValue;
 
-						var tileResult = result.GetResultAtPosition(new Point(actualXPos,actualYPos));
+						var tileResult = result.GetResultAtPosition(new Point(actualXPos,y));
 						Color c;
 						switch (tileResult) {
 							case ScanTileResult.NoResult:
@@ -102,12 +100,10 @@ namespace BdDebugRenderer {
 							default:
 								throw new NotImplementedException("Unknown scan type, dev fault");
 						}
-						DrawPixelWithSizeMultiplier(xpos,sizemult,x,img,c);
-						x +=1;
-					} //width
-					xpos++;
-					x=0;
-				} //height
+						DrawPixelWithSizeMultiplier(row,sizemult,column,img,c);
+					} //column
+					row++;
+				} //y
 				// The index is bumped before the image is set, so anything watching the index
 				// should read ScanImage after the index changes.
 				Program.display.ScanImageIndex++;
