@@ -114,7 +114,6 @@ namespace BdDebugRenderer {
 		/// "referencebot_1.0.csdcu" with the default field values.
 		/// </summary>
 		private void btnUpload_Click(object sender,EventArgs e) {
-			string bcs = "https://samplestore.example/dcudevelopment";
 			string cs=System.Configuration.ConfigurationManager.AppSettings["BlobStorageConnectionString"];
 
 			try {
@@ -124,7 +123,7 @@ namespace BdDebugRenderer {
 					// Name and version come straight from free text, so an empty field still produces a
 					// name such as "_1.0.csdcu".
 					string targetName = txtName.Text + "_" + txtVersion.Text + "." + txtType.Text;
-					var result = containerclient.UploadBlob(targetName, fs);
+					containerclient.UploadBlob(targetName, fs);
 				}
 				// The button is disabled only after UploadBlob returns; if the upload throws, the
 				// button stays enabled and the status shows why.
